@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DVDVideoSoft.Utils.WebRelatedTypes;
+using DVDVideoSoft.Utils.UploadTypes;
 namespace FreeUploaderForFacebook {
 	/// <summary>
 	/// Hint tables are filled once here and only read afterwards.

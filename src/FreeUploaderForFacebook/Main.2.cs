@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.AppFxApi.Defs;
-using DVDVideoSoft.BasicTypes;
 using DVDVideoSoft.Controls;
 using DVDVideoSoft.DialogForms;
 using DVDVideoSoft.Resources;
@@ -66,7 +65,7 @@ namespace FreeUploaderForFacebook
 
         #region UI Events
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void timer1_Tick (object sender, EventArgs e)
+        private void refreshTimer_Tick (object sender, EventArgs e)
         {
             SetConnectionStatus();
         }
@@ -142,9 +141,9 @@ namespace FreeUploaderForFacebook
             // Editing needs exactly one selected row; save and both move items only require the
             // list to be non-empty.
             editMenuItem.Enabled = fileListView.SelectedItems.Count == 1;
-            menuItemFileSave.Enabled = fileListView.Items.Count > 0;
-            moveUpMenuItem.Enabled = menuItemFileSave.Enabled;
-            moveDownMenuItem.Enabled = menuItemFileSave.Enabled;
+            exportMenuItem.Enabled = fileListView.Items.Count > 0;
+            moveUpMenuItem.Enabled = exportMenuItem.Enabled;
+            moveDownMenuItem.Enabled = exportMenuItem.Enabled;
         }
         #endregion
         #endregion
@@ -159,7 +158,7 @@ namespace FreeUploaderForFacebook
         }
         #endregion
 
-        #region menuItemFileSaveas
+        #region exportMenuItemas
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportListToFile (object sender, EventArgs e)
         {

@@ -6,11 +6,7 @@ using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.Resources;
 using DVDVideoSoft.DialogForms;
-using DVDVideoSoft.Utils.Registry;
-using DVDVideoSoft.Utils.Strings;
-using DVDVideoSoft.Utils.PowerManagement;
 using DVDVideoSoft.Utils.UploadTypes;
-using DVDVideoSoft.Utils.UploadTypes.Facebook;
 
 namespace FreeUploaderForFacebook
 {

@@ -8,13 +8,10 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
-using DVDVideoSoft.AppFx.Controls;
-using DVDVideoSoft.AppFx.DashboardInteraction;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.DialogForms;
 using DVDVideoSoft.Resources;
 using DVDVideoSoft.Utils;
-using DVDVideoSoft.Utils.Config;
 using Label = System.Windows.Forms.Label;
 using TextBox = System.Windows.Forms.TextBox;
 
@@ -332,10 +329,10 @@ namespace FreeUploaderForFacebook
 				columnWidth = mainForm.fileListView.Columns[0].Width;
 				// Values are keyed by control Name. Two controls with the same name would
 				// overwrite each other's saved values.
-				initialPositions[mainForm.svb5Ra2LIE.Name] = mainForm.svb5Ra2LIE.Location.X;
-				initialDimensionsWidth[mainForm.svb5Ra2LIE.Name] = mainForm.svb5Ra2LIE.Width;
-				initialPositions[mainForm.hSu5VMCe4s.Name] = mainForm.hSu5VMCe4s.Location.X;
-				initialDimensionsWidth[mainForm.hSu5VMCe4s.Name] = mainForm.hSu5VMCe4s.Width;
+				initialPositions[mainForm.titleTextBox.Name] = mainForm.titleTextBox.Location.X;
+				initialDimensionsWidth[mainForm.titleTextBox.Name] = mainForm.titleTextBox.Width;
+				initialPositions[mainForm.descriptionTextBox.Name] = mainForm.descriptionTextBox.Location.X;
+				initialDimensionsWidth[mainForm.descriptionTextBox.Name] = mainForm.descriptionTextBox.Width;
 			}
 
 			/// <summary>
@@ -347,24 +344,24 @@ namespace FreeUploaderForFacebook
 			/// </summary>
 			public override void Adjust(bool useInitial, bool flag)
 			{
-				string firstName = mainForm.svb5Ra2LIE.Name;
-				mainForm.svb5Ra2LIE.Location = new Point(
+				string firstName = mainForm.titleTextBox.Name;
+				mainForm.titleTextBox.Location = new Point(
 					useInitial ? initialPositions[firstName] : initialPositions[firstName] - 3,
-					mainForm.svb5Ra2LIE.Location.Y);
-				mainForm.svb5Ra2LIE.Width = useInitial ? initialDimensionsWidth[firstName] : initialDimensionsWidth[firstName] + 3;
+					mainForm.titleTextBox.Location.Y);
+				mainForm.titleTextBox.Width = useInitial ? initialDimensionsWidth[firstName] : initialDimensionsWidth[firstName] + 3;
 
-				string secondName = mainForm.hSu5VMCe4s.Name;
-				mainForm.hSu5VMCe4s.Location = new Point(
+				string secondName = mainForm.descriptionTextBox.Name;
+				mainForm.descriptionTextBox.Location = new Point(
 					useInitial ? initialPositions[secondName] : initialPositions[secondName] - 3,
-					mainForm.hSu5VMCe4s.Location.Y);
-				mainForm.hSu5VMCe4s.Width = useInitial ? initialDimensionsWidth[secondName] : initialDimensionsWidth[secondName] + 3;
+					mainForm.descriptionTextBox.Location.Y);
+				mainForm.descriptionTextBox.Width = useInitial ? initialDimensionsWidth[secondName] : initialDimensionsWidth[secondName] + 3;
 			}
 
 			/// <summary>
 			/// Call after the item list changes or the list is resized, so the column width and
 			/// background image follow the scroll state.
 			/// </summary>
-			public void UpdateBackgroundImage()
+			public void Adjust()
 			{
 				int itemCount = mainForm.fileListView.Items.Count;
 				// A scrollbar is assumed once the rows' total height exceeds the list's height,

@@ -9,6 +9,7 @@ using DVDVideoSoft.Resources;
 using DVDVideoSoft.Utils;
 using DVDVideoSoft.Utils.UploadTypes;
 using Resources.Interop;
+using Defs = DVDVideoSoft.AppFxApi.Defs;
 
 namespace FreeUploaderForFacebook
 {
@@ -191,6 +192,7 @@ namespace FreeUploaderForFacebook
             {
                 try
                 {
+                    SetEngineProxy();
                     uploadEngine.StartUpload();
                 }
                 catch (Exception)

@@ -32,6 +32,26 @@ namespace FreeUploaderForFacebook
 			}
 		
 		/// <summary>
+		/// The item properties by name, with the numbers of Properties.
+		/// </summary>
+		public enum UploadItemProperty
+			{
+			Type				= 20,
+			Status				= 21,
+			FilePath			= 22,
+			Title				= 23,
+			Description			= 24,
+			Mime				= 25,
+			FacebookId			= 26,
+			FacebookPostId		= 27,
+			FacebookErrorCode	= 28,
+			CustomError			= 29,
+			FacebookError		= 31,
+			FacebookSubCode		= 32,
+			FileSize			= 34,
+			};
+
+		/// <summary>
 		/// Explicit values are fixed so they must not be renumbered.
 		/// </summary>
 		public enum UploadItemStatus
