@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -56,6 +57,23 @@ namespace Tests
             });
         }
 
+        /// <summary>Types the paths into a file dialog and presses Open or Save.</summary>
+        public static void ChooseFiles(Form dialog, params string[] paths)
+        {
+            List<Control> controls = All(dialog).ToList();
+            controls.Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = string.Join(" ", paths.Select(p => "\"" + p + "\""));
+            controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child)) yield return grandChild;
+            }
+        }
+
         public static T Find<T>(Form form, string name) where T : Control { return (T)form.Controls.Find(name, true).Single(); }
 
         public static void Until(Func<bool> condition)
@@ -94,7 +112,7 @@ namespace Tests
                 if (method != null)
                 {
                     try { return method.Invoke(target is Type ? null : target, args); }
-                    catch (TargetInvocationException e) { throw e.InnerException; }
+                    catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
                 }
             }
             throw new MissingMethodException(name);

@@ -213,7 +213,7 @@ namespace FreeUploaderForFacebook
             // so the block never loses its relative spacing and index - 1 never goes negative.
             if (fileListView.SelectedIndices.Count != 0 && fileListView.SelectedIndices[0] < 1)
             {
-                fileListView.Refresh();
+                fileListView.EndUpdate();
                 return;
             }
             // Ascending order matters: each row swaps with the one above before the next selected
@@ -244,7 +244,7 @@ namespace FreeUploaderForFacebook
             // keeps index + 1 inside the list.
             if (count != 0 && fileListView.SelectedIndices[count - 1] > fileListView.Items.Count - 2)
             {
-                fileListView.Refresh();
+                fileListView.EndUpdate();
                 return;
             }
             // Iterates from the bottom selection upward so a lower selected row moves out of the
