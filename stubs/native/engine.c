@@ -174,6 +174,9 @@ static uint32_t add_item(const char *type, const wchar16 *path, const wchar16 *t
 	item->path = to_utf8(path);
 	item->title = to_utf8(title);
 	item->description = to_utf8(description);
+	struct stat info;
+	if (stat(item->path, &info) == 0)
+		item->size = info.st_size;
 	pthread_mutex_lock(&lock);
 	item->id = next_id++;
 	if (item_count == item_capacity)
