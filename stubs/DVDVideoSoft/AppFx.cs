@@ -113,7 +113,7 @@ namespace DVDVideoSoft.AppFx
 
 		public SettingsForm GetSettingsForm()
 		{
-			return settingsForm ?? (settingsForm = new SettingsForm());
+			return settingsForm ?? (settingsForm = new SettingsForm { Owner = this });
 		}
 
 		/// <summary>Writes the program's own settings; the proxy ones are written by WriteProxySettingsToRegistry.</summary>
@@ -175,6 +175,15 @@ namespace DVDVideoSoft.AppFx
 				splash = null;
 			}
 			base.OnShown(e);
+		}
+
+		/// <summary>F1 asks for help, as Windows makes it do in every window; Mono's X11 driver does not.</summary>
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			if (keyData != Keys.F1)
+				return base.ProcessCmdKey(ref msg, keyData);
+			OnHelpRequested(new HelpEventArgs(MousePosition));
+			return true;
 		}
 
 		protected string getAppTitleWithVersion()

@@ -65,6 +65,7 @@ namespace DVDVideoSoft.DialogForms
 		public ShowRetCodeForm(Form owner, string message, Mode mode) : base("Internal error", 420, 150)
 		{
 			Owner = owner;
+			StartPosition = owner == null ? FormStartPosition.CenterScreen : FormStartPosition.CenterParent;
 			Add(new Label { Height = 60 }, "message", message, 10, 10, 400);
 			Add(new LinkLabel(), "page", "Program page", 10, 80, 200).LinkClicked += delegate { Programs.OpenProgramPage(ProgramPageUrlSubstring); };
 			AddButtons(false);
@@ -147,7 +148,7 @@ namespace DVDVideoSoft.DialogForms
 			signIn.Checked = provider.getBool(PN.EnableProxyAuth.ToString());
 			user.Text = provider.getString(PN.ProxyUserName.ToString());
 			password.Text = provider.getString(PN.ProxyPassword.ToString());
-			DialogResult result = ShowDialog();
+			DialogResult result = ShowDialog(Owner);
 			if (result == DialogResult.OK)
 			{
 				provider.@set(CommonPN.UseProxy.ToString(), (int)(modes[2].Checked ? ProxyConfiguration.ManualProxy
