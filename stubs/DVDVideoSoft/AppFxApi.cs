@@ -28,11 +28,11 @@ namespace DVDVideoSoft.AppFxApi
 		}
 	}
 
-	public enum UIProgressState { NoProgress, Indeterminate, Normal }
+	public enum UIProgressState { NoProgress, Indeterminate }
 
 	public enum ProgressDisplayMode { ProgressSimple }
 
-	public enum ProgressColorKind { Current, Done, Failed }
+	public enum ProgressColorKind { Current }
 
 	public class ProcessingString
 	{

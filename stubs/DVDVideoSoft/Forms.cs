@@ -239,7 +239,7 @@ namespace DVDVideoSoft.DialogForms
 
 		public Color GetColor(ProgressColorKind kind)
 		{
-			return kind == ProgressColorKind.Current ? Color.Black : kind == ProgressColorKind.Done ? Color.DarkGreen : Color.DarkRed;
+			return SystemColors.WindowText;
 		}
 
 		private void OnCancelClicked()

@@ -46,7 +46,6 @@ namespace DVDVideoSoft.Utils
 	/// <summary>Raised when the failure was already shown to the user, so nothing more is shown.</summary>
 	public class CaughtAndHandledException : Exception
 	{
-		public CaughtAndHandledException(string message) : base(message) { }
 	}
 
 	/// <summary>Values under HKEY_CURRENT_USER (localMachine false) or HKEY_LOCAL_MACHINE.</summary>
