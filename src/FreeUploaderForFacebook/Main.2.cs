@@ -158,7 +158,7 @@ namespace FreeUploaderForFacebook
         }
         #endregion
 
-        #region exportMenuItemas
+        #region menuItemFileSaveas
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportListToFile (object sender, EventArgs e)
         {
