@@ -188,17 +188,22 @@ static uint32_t add_item(const char *type, const wchar16 *path, const wchar16 *t
 	return E_OK;
 }
 
+/* Records the I/O failure that errno names on the item; returns 0, "not sent". */
+static int io_error(item_t *item)
+{
+	item->system_error = errno;
+	item->custom_error = C_IO_ERROR;
+	return 0;
+}
+
 /* Sends one item: copies it into the profile folder, reporting the share of bytes copied. */
 static int send_item(item_t *item, int delay_ms)
 {
 	char target[8192];
 	const char *base = strrchr(item->path, '/');
 	FILE *in = fopen(item->path, "rb"), *out = NULL;
-	if (!in) {
-		item->system_error = errno;
-		item->custom_error = C_IO_ERROR;
-		return 0;
-	}
+	if (!in)
+		return io_error(item);
 	fseek(in, 0, SEEK_END);
 	item->size = ftell(in);
 	fseek(in, 0, SEEK_SET);
@@ -217,17 +222,10 @@ static int send_item(item_t *item, int delay_ms)
 		if (delay_ms > 0)
 			usleep(delay_ms * 1000);
 	}
-	if (ok && ferror(in))
-		ok = 0;
-	if (!ok) {
-		item->system_error = errno;
-		item->custom_error = C_IO_ERROR;
-	}
-	if (out && fclose(out) != 0 && ok) {
-		ok = 0;
-		item->system_error = errno;
-		item->custom_error = C_IO_ERROR;
-	}
+	if (!ok || ferror(in))
+		ok = io_error(item);
+	if (out && fclose(out) != 0 && ok)
+		ok = io_error(item);
 	fclose(in);
 	if (!ok || stop_requested) {
 		remove(target);
