@@ -90,20 +90,15 @@ namespace DVDVideoSoft.AppFx
 			versionStr = GetType().Assembly.GetName().Version.ToString();
 			programKey = Programs.DVS_REG_ROOT + GetType().Assembly.GetName().Name;
 			foreach (string key in new[] { CommonKey, programKey })
-				foreach (string name in ValueNames(key))
-					provider.@set(name, Regedit.Read(false, key, name));
+				using (Microsoft.Win32.RegistryKey opened = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key))
+					foreach (string name in opened == null ? new string[0] : opened.GetValueNames())
+						provider.@set(name, opened.GetValue(name));
 			Uri systemProxy = NetUtils.GetSystemProxy();
 			if (systemProxy != null)
 			{
 				provider.@set(PN.SystemProxyAddress.ToString(), systemProxy.Host);
 				provider.@set(PN.SystemProxyPort.ToString(), systemProxy.Port.ToString());
 			}
-		}
-
-		private static string[] ValueNames(string key)
-		{
-			using (Microsoft.Win32.RegistryKey opened = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key))
-				return opened == null ? new string[0] : opened.GetValueNames();
 		}
 
 		public SettingsProvider GetProvider()
