@@ -17,7 +17,7 @@ namespace Tests
 
         public ListTests()
         {
-            main = Ui.Run(() => { Main m = new Main(); m.Show(); return m; });
+            main = Ui.ShowMain();
             list = (ListView)Ui.Get(main, "fileListView");
         }
 

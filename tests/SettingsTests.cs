@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
@@ -20,7 +19,7 @@ namespace Tests
         public SettingsTests()
         {
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\DVDVideoSoft", false);
-            main = Ui.Run(() => { Main m = new Main(); m.Show(); return m; });
+            main = Ui.ShowMain();
         }
 
         public void Dispose()
@@ -75,11 +74,10 @@ namespace Tests
 
             // After a restart the upload hands the stored proxy to the engine.
             Ui.Run(() => main.Close());
-            main = Ui.Run(() => { Main m = new Main(); m.Show(); return m; });
+            main = Ui.ShowMain();
             UploadTask();
             Ui.Run(() => Ui.Call(main, "SetEngineProxy"));
-            string[] engineLog = File.ReadAllLines(Path.Combine(Ui.Profile, "engine.log"));
-            Assert.EndsWith("proxy proxy.lan:3128 user=ann", engineLog[engineLog.Length - 1]);
+            Assert.EndsWith("proxy proxy.lan:3128 user=ann\n", Ui.EngineLog());
         }
 
         [Fact]

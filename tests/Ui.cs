@@ -36,6 +36,17 @@ namespace Tests
             context = form;
         }
 
+        /// <summary>Builds and shows the main window, as the program's start does.</summary>
+        public static FreeUploaderForFacebook.Main ShowMain()
+        {
+            return Run(() => { FreeUploaderForFacebook.Main main = new FreeUploaderForFacebook.Main(); main.Show(); return main; });
+        }
+
+        public static string EngineLog()
+        {
+            return File.ReadAllText(Path.Combine(Profile, "engine.log"));
+        }
+
         public static T Run<T>(Func<T> work) { return (T)context.Invoke(work); }
 
         public static void Run(Action work) { context.Invoke(work); }

@@ -18,7 +18,7 @@ namespace Tests
 
         public UploadTests()
         {
-            main = Ui.Run(() => { Main m = new Main(); m.Show(); return m; });
+            main = Ui.ShowMain();
             engine = (UploadEngineWrapper)Ui.Get(main, "uploadEngine");
         }
 
@@ -29,11 +29,6 @@ namespace Tests
             UploadEngineWrapper idle = new UploadEngineWrapper();
             idle.Open();
             idle.WaitUploadComplete(10000);
-        }
-
-        private string EngineLog()
-        {
-            return File.ReadAllText(Path.Combine(Ui.Profile, "engine.log"));
         }
 
         /// <summary>What StartUploadTask does once a file's type marker matches: the files go to the engine and the upload starts.</summary>
@@ -72,9 +67,9 @@ namespace Tests
         public void SignInAtStartAndLogOutSignOutThenInAgain()
         {
             Assert.True(engine.IsUserAuthorized());
-            int before = EngineLog().Length;
+            int before = Ui.EngineLog().Length;
             Ui.Run(() => Ui.Call(main, "LogoutOnExit", null, null));
-            Assert.Matches("signed out\n.* signed in", EngineLog().Substring(before));
+            Assert.Matches("signed out\n.* signed in", Ui.EngineLog().Substring(before));
             Assert.True(engine.IsUserAuthorized());
 
             engine.UserLogout();
