@@ -36,19 +36,19 @@ namespace FreeUploaderForFacebook
 		/// </summary>
 		public enum UploadItemProperty
 			{
-			Type				= 20,
-			Status				= 21,
-			FilePath			= 22,
-			Title				= 23,
-			Description			= 24,
-			Mime				= 25,
-			FacebookId			= 26,
-			FacebookPostId		= 27,
-			FacebookErrorCode	= 28,
-			CustomError			= 29,
-			FacebookError		= 31,
-			FacebookSubCode		= 32,
-			FileSize			= 34,
+			Type				= (int)Properties.ItemType,
+			Status				= (int)Properties.ItemStatus,
+			FilePath			= (int)Properties.FilePath,
+			Title				= (int)Properties.Title,
+			Description			= (int)Properties.Description,
+			Mime				= (int)Properties.Mime,
+			FacebookId			= (int)Properties.FacebookId,
+			FacebookPostId		= (int)Properties.FacebookPostId,
+			FacebookErrorCode	= (int)Properties.SystemErrorCode,
+			CustomError			= (int)Properties.CustomErrorCode,
+			FacebookError		= (int)Properties.FacebookErrorCode,
+			FacebookSubCode		= (int)Properties.FacebookSubErrorCode,
+			FileSize			= (int)Properties.FileSize,
 			};
 
 		/// <summary>
