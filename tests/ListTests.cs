@@ -109,15 +109,17 @@ namespace Tests
             Assert.Equal("2*,3*,1,4", Rows());
             Handle("RemoveSelectedItems");
             Assert.Equal("2*,3*,1,4", Rows());
+            // A refused move leaves the list drawing: a row added next shows.
+            Add("/a/5.jpg");
+            Assert.True(Ui.Run(() => list.Items[4].Bounds.Height > 0));
             Handle("MoveSelectedItems");
             Handle("moveDownMenuItem_Click");
-            Assert.Equal("1,4,2*,3*", Rows());
             Handle("MoveSelectedItems");
-            Assert.Equal("1,4,2*,3*", Rows());
-            // A refused move leaves the list drawing: rows added later show.
-            Add("/a/5.jpg");
-            Assert.Equal("1,4,2*,3*,5", Rows());
-            Assert.True(Ui.Run(() => list.Items[4].Bounds.Height > 0));
+            Assert.Equal("1,4,5,2*,3*", Rows());
+            Handle("MoveSelectedItems");
+            Assert.Equal("1,4,5,2*,3*", Rows());
+            Add("/a/6.jpg");
+            Assert.True(Ui.Run(() => list.Items[5].Bounds.Height > 0));
         }
 
         [Fact]

@@ -194,17 +194,17 @@ namespace FreeUploaderForFacebook
                 {
                     SetEngineProxy();
                     uploadEngine.StartUpload();
+
+                    ShowProcessingItem(currentTask.Items[m_iCurrentUploadingItemIndex]);
+
+                    progressForm.ShowProgressForm(null, false);
                 }
                 catch (Exception)
                 {
-                    // When StartUpload throws, Done runs straight away and hides the progress
-                    // form. The lines after this still run, so the current item is still shown.
+                    // When StartUpload throws, Done runs straight away and reports the results;
+                    // the progress form is not shown for an upload that never started.
                     Done();
                 }
-
-                ShowProcessingItem(currentTask.Items[m_iCurrentUploadingItemIndex]);
-
-                progressForm.ShowProgressForm(null, false);
             }
             else
             {
