@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The file list's jobs, through Main as the program builds it.</summary>
+    /// <summary>The file list, through Main as the program builds it.</summary>
     public class ListTests : IDisposable
     {
         private readonly Main main;
@@ -90,14 +90,14 @@ namespace Tests
         {
             Add("/a/1.jpg", "/a/2.jpg", "/a/3.jpg", "/a/4.jpg");
             Select();
-            Assert.False(Control("actionButton").Enabled);
+            Assert.False(Control("removeButton").Enabled);
             Select(0, 2);
-            Assert.True(Control("actionButton").Enabled && Control("removeButton").Enabled && Control("moveButton").Enabled);
-            Handle("HandleListAction");
+            Assert.True(Control("removeButton").Enabled && Control("moveUpButton").Enabled && Control("moveDownButton").Enabled);
+            Handle("RemoveSelectedItems");
             Assert.Equal("2,4*", Rows());
-            Handle("OnQueueChanged");
+            Handle("ClearList");
             Assert.Equal("", Rows());
-            Assert.False(Control("cancelButton").Enabled);
+            Assert.False(Control("uploadButton").Enabled);
         }
 
         [Fact]
@@ -105,18 +105,18 @@ namespace Tests
         {
             Add("/a/1.jpg", "/a/2.jpg", "/a/3.jpg", "/a/4.jpg");
             Select(1, 2);
-            Handle("RemoveSelectedItems");
+            Handle("MoveSelectedItemsUp");
             Assert.Equal("2*,3*,1,4", Rows());
-            Handle("RemoveSelectedItems");
+            Handle("MoveSelectedItemsUp");
             Assert.Equal("2*,3*,1,4", Rows());
             // A refused move leaves the list drawing: a row added next shows.
             Add("/a/5.jpg");
             Assert.True(Ui.Run(() => list.Items[4].Bounds.Height > 0));
-            Handle("MoveSelectedItems");
+            Handle("MoveSelectedItemsDown");
             Handle("moveDownMenuItem_Click");
-            Handle("MoveSelectedItems");
+            Handle("MoveSelectedItemsDown");
             Assert.Equal("1,4,5,2*,3*", Rows());
-            Handle("MoveSelectedItems");
+            Handle("MoveSelectedItemsDown");
             Assert.Equal("1,4,5,2*,3*", Rows());
             Add("/a/6.jpg");
             Assert.True(Ui.Run(() => list.Items[5].Bounds.Height > 0));
@@ -125,16 +125,16 @@ namespace Tests
         [Fact]
         public void MenuItemsFollowTheListAndTheColumnNarrowsWhileTheListScrolls()
         {
-            ToolStripItem remove = (ToolStripItem)Ui.Get(main, "editMenuItem"), export = (ToolStripItem)Ui.Get(main, "exportMenuItem");
+            ToolStripItem remove = (ToolStripItem)Ui.Get(main, "removeMenuItem"), export = (ToolStripItem)Ui.Get(main, "exportMenuItem");
             int width = Ui.Run(() => list.Columns[0].Width);
             Ui.Call(main, "UpdateMenuState", null, new CancelEventArgs());
             Assert.False(remove.Enabled || export.Enabled);
             Add(Enumerable.Range(0, 40).Select(i => "/a/" + i + ".jpg").ToArray());
             Select(3);
             Ui.Run(() => Ui.Call(main, "UpdateMenuState", null, new CancelEventArgs()));
-            Assert.True(remove.Enabled && export.Enabled && ((ToolStripItem)Ui.Get(main, "moveUpMenuItem")).Enabled);
+            Assert.True(remove.Enabled && export.Enabled && ((ToolStripItem)Ui.Get(main, "clearMenuItem")).Enabled);
             Assert.Equal(width - 22, Ui.Run(() => list.Columns[0].Width));
-            Handle("OnQueueChanged");
+            Handle("ClearList");
             Assert.Equal(width, Ui.Run(() => list.Columns[0].Width));
         }
 

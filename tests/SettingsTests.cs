@@ -38,7 +38,7 @@ namespace Tests
             return Ui.Run(() =>
             {
                 Ui.Call(main, "AddItemToList", "/a/1.jpg");
-                Ui.Call(main, "cancelButton_Click", null, null);
+                Ui.Call(main, "uploadButton_Click", null, null);
                 return (UploadTask)Ui.Get(main, "currentTask");
             });
         }
@@ -62,14 +62,14 @@ namespace Tests
                 Ui.Find<TextBox>(dialog, "password").Text = "pw";
                 Ui.Find<Button>(dialog, "ok").PerformClick();
             });
-            Ui.Run(() => Ui.Call(main, "SaveSettings", null, null));
+            Ui.Run(() => Ui.Call(main, "ShowSettings", null, null));
             Assert.Equal("proxy.lan", Regedit.Read(false, Common, "ProxyAddress"));
             Assert.Equal(Ui.Get(main, "versionStr"), Provider.getString("VersionStr"));
             Assert.Equal(4, Provider.get<int>("LogLevel", 0));
             Assert.Equal("Default", Provider.getString("CurrentTheme"));
 
             Ui.Answer(dialog => { Ui.Find<TextBox>(dialog, "address").Text = "other.lan"; Ui.Find<Button>(dialog, "cancel").PerformClick(); });
-            Ui.Run(() => Ui.Call(main, "SaveSettings", null, null));
+            Ui.Run(() => Ui.Call(main, "ShowSettings", null, null));
             Assert.Equal("proxy.lan", Provider.getString("ProxyAddress"));
 
             // After a restart the upload hands the stored proxy to the engine.
@@ -110,7 +110,7 @@ namespace Tests
         public void AProxySignInThatIsNotStoredIsAskedForCancelRefusesAndOkRemembers()
         {
             // The one-shot timer ran the check once the window showed.
-            Ui.Until(() => !((Timer)Ui.Get(main, "refreshTimer2")).Enabled);
+            Ui.Until(() => !((Timer)Ui.Get(main, "proxyCheckTimer")).Enabled);
             Set("UseProxy", 2, "ProxyAddress", "proxy.lan", "EnableProxyAuth", true);
             Ui.Answer(dialog => Ui.Find<Button>(dialog, "cancel").PerformClick());
             Assert.False((bool)Ui.Run(() => Ui.Call(main, "CheckProxy", true)));
@@ -123,7 +123,7 @@ namespace Tests
                 Ui.Find<CheckBox>(dialog, "remember").Checked = true;
                 Ui.Find<Button>(dialog, "ok").PerformClick();
             });
-            Ui.Run(() => Ui.Call(main, "OnFormClosed", null, null));
+            Ui.Run(() => Ui.Call(main, "proxyCheckTimer_Tick", null, null));
             Assert.Equal("bob", Regedit.Read(false, Common, "ProxyUserName"));
             Assert.True((bool)Ui.Run(() => Ui.Call(main, "CheckProxy", false)));
         }

@@ -21,7 +21,7 @@ namespace Tests
             Button add = (Button)Ui.Get(main, "addButton");
             Assert.Equal("Add...", add.Text);
             Assert.Equal(new Point(495, 10), add.Location);
-            Assert.Equal("Upload", ((Button)Ui.Get(main, "cancelButton")).Text);
+            Assert.Equal("Upload", ((Button)Ui.Get(main, "uploadButton")).Text);
             Assert.Equal(new Size(600, 420), main.ClientSize);
             Ui.Run(() => main.Dispose());
         }

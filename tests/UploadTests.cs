@@ -68,14 +68,14 @@ namespace Tests
         {
             Assert.True(engine.IsUserAuthorized());
             int before = Ui.EngineLog().Length;
-            Ui.Run(() => Ui.Call(main, "LogoutOnExit", null, null));
+            Ui.Run(() => Ui.Call(main, "logoutButton_Click", null, null));
             Assert.Matches("signed out\n.* signed in", Ui.EngineLog().Substring(before));
             Assert.True(engine.IsUserAuthorized());
 
             engine.UserLogout();
             Ui.Run(() => Ui.Call(main, "Main_Activated", null, null));
             Assert.False((bool)Ui.Get(main, "isLoggedIn"));
-            Assert.False(((Control)Ui.Get(main, "startButton")).Enabled);
+            Assert.False(((Control)Ui.Get(main, "logoutButton")).Enabled);
 
             // A failed engine call is logged, not thrown.
             engine.Close();
@@ -87,10 +87,10 @@ namespace Tests
         public void UploadRefusesFilesWhoseHiddenTypeMarkersDoNotMatch()
         {
             Ui.Run(() => Ui.Call(main, "AddItemToList", Ui.NewFile("beach.jpg", 10)));
-            Ui.Run(() => Ui.Call(main, "cancelButton_Click", null, null));
+            Ui.Run(() => Ui.Call(main, "uploadButton_Click", null, null));
             Assert.Equal(0, engine.GetUploadItemsNumber());
             Assert.Equal(UploadResult.UnknownError, ((List<UploadResultInfo>)Ui.Get(main, "postResults"))[0].Result);
-            Assert.True(((Control)Ui.Get(main, "cancelButton")).Enabled);
+            Assert.True(((Control)Ui.Get(main, "uploadButton")).Enabled);
         }
 
         [Fact]

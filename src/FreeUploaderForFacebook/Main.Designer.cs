@@ -25,24 +25,24 @@ namespace FreeUploaderForFacebook
             this.addMenuItem = new ToolStripMenuItem();
             this.toolStripSeparator1 = new ToolStripSeparator();
             this.moveDownMenuItem = new ToolStripMenuItem();
-            this.editMenuItem = new ToolStripMenuItem();
-            this.moveUpMenuItem = new ToolStripMenuItem();
+            this.removeMenuItem = new ToolStripMenuItem();
+            this.clearMenuItem = new ToolStripMenuItem();
             this.toolStripSeparator2 = new ToolStripSeparator();
             this.exportMenuItem = new ToolStripMenuItem();
             this.importMenuItem = new ToolStripMenuItem();
-            this.toolStripMenuItem1 = new ToolStripMenuItem();
-            this.toolStripMenuItem2 = new ToolStripMenuItem();
+            this.moveUpMenuItem = new ToolStripMenuItem();
+            this.uploadMenuItem = new ToolStripMenuItem();
             this.exportDialog = new SaveFileDialog();
             this.importDialog = new OpenFileDialog();
-            this.removeButton = new Button();
-            this.moveButton = new Button();
-            this.cancelButton = new Button();
+            this.moveUpButton = new Button();
+            this.moveDownButton = new Button();
+            this.uploadButton = new Button();
             this.addButton = new Button();
-            this.actionButton = new Button();
-            this.saveButton = new Button();
+            this.removeButton = new Button();
+            this.settingsButton = new Button();
             this.lineLabel1 = new Label();
             this.lineLabel2 = new Label();
-            this.startButton = new Button();
+            this.logoutButton = new Button();
             this.titleTextBox = new TextBox();
             this.titleLabel = new Label();
             this.descriptionLabel = new Label();
@@ -51,8 +51,8 @@ namespace FreeUploaderForFacebook
             this.fileListView = new SkinListView();
             this.columnHeader1 = new ColumnHeader();
             this.columnHeader2 = new ColumnHeader();
-            this.refreshTimer2 = new Timer(this.components);
-            this.toolStripMenuItem3 = new ToolStripMenuItem();
+            this.proxyCheckTimer = new Timer(this.components);
+            this.settingsMenuItem = new ToolStripMenuItem();
             this.listContextMenuStrip.SuspendLayout();
             this.SuspendLayout();
 
@@ -60,14 +60,14 @@ namespace FreeUploaderForFacebook
                 this.addMenuItem,
                 this.toolStripSeparator1,
                 this.moveDownMenuItem,
-                this.editMenuItem,
-                this.moveUpMenuItem,
+                this.removeMenuItem,
+                this.clearMenuItem,
                 this.toolStripSeparator2,
                 this.exportMenuItem,
                 this.importMenuItem,
-                this.toolStripMenuItem1,
-                this.toolStripMenuItem2,
-                this.toolStripMenuItem3 });
+                this.moveUpMenuItem,
+                this.uploadMenuItem,
+                this.settingsMenuItem });
             this.listContextMenuStrip.Name = ResourceLoader.DecryptString(3126);
             componentResourceManager.ApplyResources(this.listContextMenuStrip, ResourceLoader.DecryptString(3162));
             this.listContextMenuStrip.Opening += new CancelEventHandler(this.UpdateMenuState);
@@ -83,13 +83,13 @@ namespace FreeUploaderForFacebook
             componentResourceManager.ApplyResources(this.moveDownMenuItem, ResourceLoader.DecryptString(3384));
             this.moveDownMenuItem.Click += new EventHandler(this.moveDownMenuItem_Click);
 
-            this.editMenuItem.Name = ResourceLoader.DecryptString(3422);
-            componentResourceManager.ApplyResources(this.editMenuItem, ResourceLoader.DecryptString(3454));
-            this.editMenuItem.Click += new EventHandler(this.HandleListAction);
+            this.removeMenuItem.Name = ResourceLoader.DecryptString(3422);
+            componentResourceManager.ApplyResources(this.removeMenuItem, ResourceLoader.DecryptString(3454));
+            this.removeMenuItem.Click += new EventHandler(this.RemoveSelectedItems);
 
-            this.moveUpMenuItem.Name = ResourceLoader.DecryptString(3486);
-            componentResourceManager.ApplyResources(this.moveUpMenuItem, ResourceLoader.DecryptString(3524));
-            this.moveUpMenuItem.Click += new EventHandler(this.OnQueueChanged);
+            this.clearMenuItem.Name = ResourceLoader.DecryptString(3486);
+            componentResourceManager.ApplyResources(this.clearMenuItem, ResourceLoader.DecryptString(3524));
+            this.clearMenuItem.Click += new EventHandler(this.ClearList);
 
             this.toolStripSeparator2.Name = ResourceLoader.DecryptString(3562);
             componentResourceManager.ApplyResources(this.toolStripSeparator2, ResourceLoader.DecryptString(3604));
@@ -102,42 +102,42 @@ namespace FreeUploaderForFacebook
             componentResourceManager.ApplyResources(this.importMenuItem, ResourceLoader.DecryptString(3772));
             this.importMenuItem.Click += new EventHandler(this.ImportListFromFile);
 
-            this.toolStripMenuItem1.Name = ResourceLoader.DecryptString(3826);
-            componentResourceManager.ApplyResources(this.toolStripMenuItem1, ResourceLoader.DecryptString(3890));
-            this.toolStripMenuItem1.Click += new EventHandler(this.toolStripMenuItem1_Click);
+            this.moveUpMenuItem.Name = ResourceLoader.DecryptString(3826);
+            componentResourceManager.ApplyResources(this.moveUpMenuItem, ResourceLoader.DecryptString(3890));
+            this.moveUpMenuItem.Click += new EventHandler(this.moveUpMenuItem_Click);
 
-            this.toolStripMenuItem2.Name = ResourceLoader.DecryptString(3954);
-            componentResourceManager.ApplyResources(this.toolStripMenuItem2, ResourceLoader.DecryptString(4018));
-            this.toolStripMenuItem2.Click += new EventHandler(this.toolStripMenuItem2_Click);
+            this.uploadMenuItem.Name = ResourceLoader.DecryptString(3954);
+            componentResourceManager.ApplyResources(this.uploadMenuItem, ResourceLoader.DecryptString(4018));
+            this.uploadMenuItem.Click += new EventHandler(this.uploadMenuItem_Click);
 
             this.exportDialog.DefaultExt = ResourceLoader.DecryptString(4082);
             componentResourceManager.ApplyResources(this.exportDialog, ResourceLoader.DecryptString(4094));
 
             componentResourceManager.ApplyResources(this.importDialog, ResourceLoader.DecryptString(4134));
 
-            componentResourceManager.ApplyResources(this.removeButton, ResourceLoader.DecryptString(4174));
-            this.removeButton.Name = ResourceLoader.DecryptString(4202);
-            this.removeButton.Click += new EventHandler(this.RemoveSelectedItems);
+            componentResourceManager.ApplyResources(this.moveUpButton, ResourceLoader.DecryptString(4174));
+            this.moveUpButton.Name = ResourceLoader.DecryptString(4202);
+            this.moveUpButton.Click += new EventHandler(this.MoveSelectedItemsUp);
 
-            componentResourceManager.ApplyResources(this.moveButton, ResourceLoader.DecryptString(4230));
-            this.moveButton.Name = ResourceLoader.DecryptString(4262);
-            this.moveButton.Click += new EventHandler(this.MoveSelectedItems);
+            componentResourceManager.ApplyResources(this.moveDownButton, ResourceLoader.DecryptString(4230));
+            this.moveDownButton.Name = ResourceLoader.DecryptString(4262);
+            this.moveDownButton.Click += new EventHandler(this.MoveSelectedItemsDown);
 
-            componentResourceManager.ApplyResources(this.cancelButton, ResourceLoader.DecryptString(4294));
-            this.cancelButton.Name = ResourceLoader.DecryptString(4316);
-            this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
+            componentResourceManager.ApplyResources(this.uploadButton, ResourceLoader.DecryptString(4294));
+            this.uploadButton.Name = ResourceLoader.DecryptString(4316);
+            this.uploadButton.Click += new EventHandler(this.uploadButton_Click);
 
             componentResourceManager.ApplyResources(this.addButton, ResourceLoader.DecryptString(4338));
             this.addButton.Name = ResourceLoader.DecryptString(4370);
             this.addButton.Click += new EventHandler(this.AddFiles);
 
-            componentResourceManager.ApplyResources(this.actionButton, ResourceLoader.DecryptString(4402));
-            this.actionButton.Name = ResourceLoader.DecryptString(4430);
-            this.actionButton.Click += new EventHandler(this.HandleListAction);
+            componentResourceManager.ApplyResources(this.removeButton, ResourceLoader.DecryptString(4402));
+            this.removeButton.Name = ResourceLoader.DecryptString(4430);
+            this.removeButton.Click += new EventHandler(this.RemoveSelectedItems);
 
-            componentResourceManager.ApplyResources(this.saveButton, ResourceLoader.DecryptString(4458));
-            this.saveButton.Name = ResourceLoader.DecryptString(4482);
-            this.saveButton.Click += new EventHandler(this.SaveSettings);
+            componentResourceManager.ApplyResources(this.settingsButton, ResourceLoader.DecryptString(4458));
+            this.settingsButton.Name = ResourceLoader.DecryptString(4482);
+            this.settingsButton.Click += new EventHandler(this.ShowSettings);
 
             this.lineLabel1.BorderStyle = BorderStyle.Fixed3D;
             componentResourceManager.ApplyResources(this.lineLabel1, ResourceLoader.DecryptString(4506));
@@ -147,9 +147,9 @@ namespace FreeUploaderForFacebook
             componentResourceManager.ApplyResources(this.lineLabel2, ResourceLoader.DecryptString(4566));
             this.lineLabel2.Name = ResourceLoader.DecryptString(4596);
 
-            componentResourceManager.ApplyResources(this.startButton, ResourceLoader.DecryptString(4626));
-            this.startButton.Name = ResourceLoader.DecryptString(4668);
-            this.startButton.Click += new EventHandler(this.LogoutOnExit);
+            componentResourceManager.ApplyResources(this.logoutButton, ResourceLoader.DecryptString(4626));
+            this.logoutButton.Name = ResourceLoader.DecryptString(4668);
+            this.logoutButton.Click += new EventHandler(this.logoutButton_Click);
 
             componentResourceManager.ApplyResources(this.titleTextBox, ResourceLoader.DecryptString(4710));
             this.titleTextBox.Name = ResourceLoader.DecryptString(4732);
@@ -180,31 +180,31 @@ namespace FreeUploaderForFacebook
             this.fileListView.Name = ResourceLoader.DecryptString(4966);
             this.fileListView.UseCompatibleStateImageBehavior = false;
             this.fileListView.View = View.Details;
-            this.fileListView.SelectedIndexChanged += new EventHandler(this.ToggleAutoRefresh);
+            this.fileListView.SelectedIndexChanged += new EventHandler(this.fileListView_SelectedIndexChanged);
             this.fileListView.Enter += new EventHandler(this.fileListView_Enter);
-            this.fileListView.Leave += new EventHandler(this.ResetActionButton);
+            this.fileListView.Leave += new EventHandler(this.fileListView_Leave);
 
             componentResourceManager.ApplyResources(this.columnHeader1, ResourceLoader.DecryptString(4990));
 
-            this.refreshTimer2.Tick += new EventHandler(this.OnFormClosed);
+            this.proxyCheckTimer.Tick += new EventHandler(this.proxyCheckTimer_Tick);
 
-            this.toolStripMenuItem3.Name = ResourceLoader.DecryptString(5020);
-            componentResourceManager.ApplyResources(this.toolStripMenuItem3, ResourceLoader.DecryptString(5082));
-            this.toolStripMenuItem3.Click += new EventHandler(this.toolStripMenuItem3_Click);
+            this.settingsMenuItem.Name = ResourceLoader.DecryptString(5020);
+            componentResourceManager.ApplyResources(this.settingsMenuItem, ResourceLoader.DecryptString(5082));
+            this.settingsMenuItem.Click += new EventHandler(this.settingsMenuItem_Click);
 
             this.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = SystemColors.Control;
             componentResourceManager.ApplyResources(this, ResourceLoader.DecryptString(5144));
             this.Controls.Add(this.fileListView);
-            this.Controls.Add(this.moveButton);
-            this.Controls.Add(this.cancelButton);
-            this.Controls.Add(this.removeButton);
+            this.Controls.Add(this.moveDownButton);
+            this.Controls.Add(this.uploadButton);
+            this.Controls.Add(this.moveUpButton);
             this.Controls.Add(this.addButton);
-            this.Controls.Add(this.saveButton);
-            this.Controls.Add(this.actionButton);
+            this.Controls.Add(this.settingsButton);
+            this.Controls.Add(this.removeButton);
             this.Controls.Add(this.lineLabel1);
             this.Controls.Add(this.lineLabel2);
-            this.Controls.Add(this.startButton);
+            this.Controls.Add(this.logoutButton);
             this.Controls.Add(this.titleTextBox);
             this.Controls.Add(this.descriptionLabel);
             this.Controls.Add(this.descriptionTextBox);
@@ -216,7 +216,7 @@ namespace FreeUploaderForFacebook
             this.Activated += new EventHandler(this.Main_Activated);
             this.FormClosed += new FormClosedEventHandler(this.Main_FormClosed);
             this.Load += new EventHandler(this.Main_Load);
-            this.Shown += new EventHandler(this.OnFormLoad);
+            this.Shown += new EventHandler(this.Main_Shown);
             this.HelpRequested += new HelpEventHandler(this.Main_HelpRequested);
             this.listContextMenuStrip.ResumeLayout(false);
             this.ResumeLayout(false);

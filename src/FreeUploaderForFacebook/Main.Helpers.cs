@@ -361,7 +361,7 @@ namespace FreeUploaderForFacebook
 			/// Call after the item list changes or the list is resized, so the column width and
 			/// background image follow the scroll state.
 			/// </summary>
-			public void Adjust()
+			public void UpdateBackgroundImage()
 			{
 				int itemCount = mainForm.fileListView.Items.Count;
 				// A scrollbar is assumed once the rows' total height exceeds the list's height,

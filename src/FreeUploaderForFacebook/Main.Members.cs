@@ -25,23 +25,23 @@ namespace FreeUploaderForFacebook
         private ToolStripMenuItem addMenuItem;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripMenuItem moveDownMenuItem;
-        private ToolStripMenuItem editMenuItem;
-        private ToolStripMenuItem moveUpMenuItem;
+        private ToolStripMenuItem removeMenuItem;
+        private ToolStripMenuItem clearMenuItem;
         private ToolStripSeparator toolStripSeparator2;
         private ToolStripMenuItem exportMenuItem;
         private ToolStripMenuItem importMenuItem;
-        private ToolStripMenuItem toolStripMenuItem1;
-        private ToolStripMenuItem toolStripMenuItem2;
-        private ToolStripMenuItem toolStripMenuItem3;
+        private ToolStripMenuItem moveUpMenuItem;
+        private ToolStripMenuItem uploadMenuItem;
+        private ToolStripMenuItem settingsMenuItem;
         private SaveFileDialog exportDialog;
         private OpenFileDialog importDialog;
-        private Button removeButton;
-        private Button moveButton;
-        private Button cancelButton;
+        private Button moveUpButton;
+        private Button moveDownButton;
+        private Button uploadButton;
         private Button addButton;
-        private Button actionButton;
-        private Button saveButton;
-        private Button startButton;
+        private Button removeButton;
+        private Button settingsButton;
+        private Button logoutButton;
         private Label lineLabel1;
         private Label lineLabel2;
         private Label titleLabel;
@@ -49,7 +49,7 @@ namespace FreeUploaderForFacebook
         private TextBox titleTextBox;
         private TextBox descriptionTextBox;
         private Timer refreshTimer;
-        private Timer refreshTimer2;
+        private Timer proxyCheckTimer;
         private SkinListView fileListView;
         private ColumnHeader columnHeader1;
         private ColumnHeader columnHeader2;
@@ -69,7 +69,7 @@ namespace FreeUploaderForFacebook
         private int m_iCurrentUploadingItemIndex = -1;
         private bool cancelled;
         private bool m_bShowOfferScreen;
-        private ColumnLayoutAdjuster uploadQueue;
+        private ColumnLayoutAdjuster layoutAdjuster;
 
         /// <summary>
         /// Throws UploadEngineException when the engine library is missing or does not load.
@@ -91,8 +91,8 @@ namespace FreeUploaderForFacebook
             uploadCallback.filesUploadComplete += OnUploadCompleted;
             uploadEngine.SetUploadCallback(uploadCallback);
 
-            uploadQueue = new ColumnLayoutAdjuster();
-            SetLayoutAdjuster(uploadQueue);
+            layoutAdjuster = new ColumnLayoutAdjuster();
+            SetLayoutAdjuster(layoutAdjuster);
             UpdateControls();
         }
 
@@ -116,7 +116,7 @@ namespace FreeUploaderForFacebook
             uploadInfo.FileName = fileName;
             uploadInfo.Title = (string)GetFileBaseName(fileName);
             SetItemTag(AddListViewItem(fileListView.Items, fileName), uploadInfo);
-            uploadQueue.Adjust();
+            layoutAdjuster.UpdateBackgroundImage();
             UpdateControls();
         }
 
@@ -136,8 +136,8 @@ namespace FreeUploaderForFacebook
         {
             bool bIdle = fileListView.Enabled;
             UploadInfo uploadInfo = GetSelectedUploadInfo();
-            actionButton.Enabled = removeButton.Enabled = moveButton.Enabled = bIdle && fileListView.SelectedItems.Count > 0;
-            cancelButton.Enabled = bIdle && fileListView.Items.Count > 0;
+            removeButton.Enabled = moveUpButton.Enabled = moveDownButton.Enabled = bIdle && fileListView.SelectedItems.Count > 0;
+            uploadButton.Enabled = bIdle && fileListView.Items.Count > 0;
             titleTextBox.Enabled = descriptionTextBox.Enabled = bIdle && uploadInfo != null;
             titleTextBox.Text = uploadInfo != null ? uploadInfo.Title : "";
             descriptionTextBox.Text = uploadInfo != null ? uploadInfo.Desc : "";
@@ -145,27 +145,27 @@ namespace FreeUploaderForFacebook
 
         private void fileListView_Enter(object sender, EventArgs e)
         {
-            actionButton.NotifyDefault(true);
+            removeButton.NotifyDefault(true);
         }
 
         private void moveDownMenuItem_Click(object sender, EventArgs e)
         {
-            MoveSelectedItems(sender, e);
+            MoveSelectedItemsDown(sender, e);
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void moveUpMenuItem_Click(object sender, EventArgs e)
         {
-            RemoveSelectedItems(sender, e);
+            MoveSelectedItemsUp(sender, e);
         }
 
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void uploadMenuItem_Click(object sender, EventArgs e)
         {
-            cancelButton_Click(sender, e);
+            uploadButton_Click(sender, e);
         }
 
-        private void toolStripMenuItem3_Click(object sender, EventArgs e)
+        private void settingsMenuItem_Click(object sender, EventArgs e)
         {
-            SaveSettings(sender, e);
+            ShowSettings(sender, e);
         }
         #endregion
 
@@ -205,12 +205,12 @@ namespace FreeUploaderForFacebook
                 isLoggedIn = bLoggedIn;
             }
             UpdateControls();
-            startButton.Enabled = bLoggedIn && fileListView.Enabled;
+            logoutButton.Enabled = bLoggedIn && fileListView.Enabled;
         }
         #endregion
 
         #region Upload
-        private void cancelButton_Click(object sender, EventArgs e)
+        private void uploadButton_Click(object sender, EventArgs e)
         {
             LoginUser();
             EnableButtons(false);

@@ -23,7 +23,7 @@ namespace FreeUploaderForFacebook
     public partial class Main : DvsMain
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void LogoutOnExit (object sender, EventArgs e)
+        private void logoutButton_Click (object sender, EventArgs e)
         {
             // A failed logout is logged and ignored so that the local state is still reset below.
             try
@@ -54,7 +54,7 @@ namespace FreeUploaderForFacebook
 
         #region Timers
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ToggleAutoRefresh (object sender, EventArgs e)
+        private void fileListView_SelectedIndexChanged (object sender, EventArgs e)
         {
             // Restarting the timer pushes the next tick a full interval out from this moment.
             refreshTimer.Stop();
@@ -71,12 +71,12 @@ namespace FreeUploaderForFacebook
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResetActionButton (object sender, EventArgs e)
+        private void fileListView_Leave (object sender, EventArgs e)
         {
-            // The default-button highlight is dropped only when focus has moved off actionButton.
-            if (this.ActiveControl != actionButton)
+            // The default-button highlight is dropped only when focus has moved off removeButton.
+            if (this.ActiveControl != removeButton)
             {
-                actionButton.NotifyDefault(false);
+                removeButton.NotifyDefault(false);
             }
         }
 
@@ -103,7 +103,7 @@ namespace FreeUploaderForFacebook
         #endregion
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleListAction (object sender, EventArgs e)
+        private void RemoveSelectedItems (object sender, EventArgs e)
         {
             fileListView.BeginUpdate();
             // The count is captured first because each Remove shrinks SelectedItems; index 0 is
@@ -130,7 +130,7 @@ namespace FreeUploaderForFacebook
             }
             fileListView.Focus();
             fileListView.EndUpdate();
-            uploadQueue.Adjust();
+            layoutAdjuster.UpdateBackgroundImage();
             UpdateControls();
         }
 
@@ -140,9 +140,9 @@ namespace FreeUploaderForFacebook
         {
             // Editing needs exactly one selected row; save and both move items only require the
             // list to be non-empty.
-            editMenuItem.Enabled = fileListView.SelectedItems.Count == 1;
+            removeMenuItem.Enabled = fileListView.SelectedItems.Count == 1;
             exportMenuItem.Enabled = fileListView.Items.Count > 0;
-            moveUpMenuItem.Enabled = exportMenuItem.Enabled;
+            clearMenuItem.Enabled = exportMenuItem.Enabled;
             moveDownMenuItem.Enabled = exportMenuItem.Enabled;
         }
         #endregion
@@ -150,10 +150,10 @@ namespace FreeUploaderForFacebook
         #region File
         #region menuItemFileClear
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnQueueChanged (object sender, EventArgs e)
+        private void ClearList (object sender, EventArgs e)
         {
             fileListView.Items.Clear();
-            uploadQueue.Adjust();
+            layoutAdjuster.UpdateBackgroundImage();
             UpdateControls();
         }
         #endregion
@@ -187,7 +187,7 @@ namespace FreeUploaderForFacebook
             {
                 // The current list is cleared only after the dialog is confirmed; cancelling
                 // leaves the existing list untouched.
-                OnQueueChanged(sender, e);
+                ClearList(sender, e);
                 using (TextReader reader = new StreamReader(importDialog.FileName))
                 {
                     string line;
@@ -206,7 +206,7 @@ namespace FreeUploaderForFacebook
         #endregion
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RemoveSelectedItems (object sender, EventArgs e)
+        private void MoveSelectedItemsUp (object sender, EventArgs e)
         {
             fileListView.BeginUpdate();
             // Moving up is refused as a whole when the first selected row is already at index 0,
@@ -236,7 +236,7 @@ namespace FreeUploaderForFacebook
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void MoveSelectedItems (object sender, EventArgs e)
+        private void MoveSelectedItemsDown (object sender, EventArgs e)
         {
             fileListView.BeginUpdate();
             int count = fileListView.SelectedIndices.Count;
@@ -266,7 +266,7 @@ namespace FreeUploaderForFacebook
 
         #region menuItemOptionsSettings
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SaveSettings (object sender, EventArgs e)
+        private void ShowSettings (object sender, EventArgs e)
         {
             GetProvider().@set(PN.VersionStr.ToString(), versionStr);
             GetProvider().@set(PN.AvailableThemes.ToString(), availableThemes);

@@ -17,7 +17,7 @@ namespace FreeUploaderForFacebook
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void EnableButtons(bool bEnable)
 		{
-			// Toggles every top-level control, then sets the start and cancel buttons explicitly.
+			// Toggles every top-level control, then sets the log-out and upload buttons explicitly.
 			foreach (Control c in this.Controls)
 				c.Enabled = bEnable;
 
@@ -27,8 +27,8 @@ namespace FreeUploaderForFacebook
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetButtonsEnabled(bool bEnable)
 		{
-			this.startButton.Enabled = bEnable;
-			this.cancelButton.Enabled = bEnable;
+			this.logoutButton.Enabled = bEnable;
+			this.uploadButton.Enabled = bEnable;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -235,15 +235,15 @@ namespace FreeUploaderForFacebook
 		#region Event Handlers
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnFormLoad(object sender, EventArgs e)
+		private void Main_Shown(object sender, EventArgs e)
 		{
 			this.Text = getAppTitleWithVersion();
-			this.refreshTimer2.Start();
+			this.proxyCheckTimer.Start();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnFormClosed(object sender, EventArgs e)
+		private void proxyCheckTimer_Tick(object sender, EventArgs e)
 		{
-			this.refreshTimer2.Stop();
+			this.proxyCheckTimer.Stop();
 			this.CheckProxy(true);
 		}
 

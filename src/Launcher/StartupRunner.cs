@@ -24,9 +24,8 @@ namespace Launcher
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            // This is the assembly name, not a directory path; it keys the splash and the program
-            // page lookup.
-            string executableDirectory = Assembly.GetExecutingAssembly().GetName().Name;
+            // The assembly name keys the splash and the program page lookup.
+            string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
             Main main = null;
             Splash splash = null;
 
@@ -34,7 +33,7 @@ namespace Launcher
             try
             {
                 splash = Splash.ShowSplash
-                    (executableDirectory, new Bitmap(Assembly.GetAssembly(typeof(CommonData)).GetManifestResourceStream("DVDVideoSoft.Resources.SmallSplash.png")));
+                    (assemblyName, new Bitmap(Assembly.GetAssembly(typeof(CommonData)).GetManifestResourceStream("DVDVideoSoft.Resources.SmallSplash.png")));
             }
             catch
             {
@@ -61,7 +60,7 @@ namespace Launcher
                 ShowRetCodeForm showRetCode = new ShowRetCodeForm(
                     null, ex.Message, ShowRetCodeForm.Mode.InternalError);
 
-                showRetCode.ProgramPageUrlSubstring = Programs.GetProgramPageUrlSubstring(executableDirectory);
+                showRetCode.ProgramPageUrlSubstring = Programs.GetProgramPageUrlSubstring(assemblyName);
                 showRetCode.Icon = FreeUploaderForFacebook.Properties.Resources.MainIcon;
 
                 showRetCode.ShowModal(null);
