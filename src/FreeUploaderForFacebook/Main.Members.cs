@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using DVDVideoSoft.AppFx;
@@ -114,8 +115,8 @@ namespace FreeUploaderForFacebook
         {
             UploadInfo uploadInfo = new UploadInfo();
             uploadInfo.FileName = fileName;
-            uploadInfo.Title = (string)GetFileBaseName(fileName);
-            SetItemTag(AddListViewItem(fileListView.Items, fileName), uploadInfo);
+            uploadInfo.Title = Path.GetFileNameWithoutExtension(fileName);
+            fileListView.Items.Add(fileName).Tag = uploadInfo;
             layoutAdjuster.UpdateBackgroundImage();
             UpdateControls();
         }

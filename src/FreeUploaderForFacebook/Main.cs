@@ -266,9 +266,7 @@ namespace FreeUploaderForFacebook
                     if (Log.IsTraceEnabled) Log.Trace(ResourceLoader.DecryptString(1280));
                     uploadEngine.UserLogin();
                 } catch(UploadEngineException e) {
-                    DVDVideoSoft.Utils.ILogWriter log = DVDVideoSoft.AppFx.DvsMain.Log;
-
-                    log.Error(ResourceLoader.DecryptString(1332)
+                    Log.Error(ResourceLoader.DecryptString(1332)
                       + e.SystemError
                       + ResourceLoader.DecryptString(1394)
                       + e.CustomError
