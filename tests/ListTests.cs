@@ -98,6 +98,14 @@ namespace Tests
             Handle("ClearList");
             Assert.Equal("", Rows());
             Assert.False(Control("uploadButton").Enabled);
+
+            // From the button, as a click leaves the focus: the first of three rows goes and the last is focused.
+            Add("/a/1.jpg", "/a/2.jpg", "/a/3.jpg");
+            Ui.Run(() => Control("removeButton").Focus());
+            Select(0);
+            Handle("RemoveSelectedItems");
+            Assert.Equal("2,3*", Rows());
+            Assert.Same(Ui.Run(() => list.Items[1]), Ui.Run(() => list.FocusedItem));
         }
 
         [Fact]

@@ -28,6 +28,8 @@ namespace Tests
             Console.SetError(TextWriter.Synchronized(Log));
             ManualResetEvent ready = new ManualResetEvent(false);
             Form form = null;
+            // An error in a window's message is logged, as Mono prints it, and the loop goes on for the next step.
+            Application.ThreadException += (s, e) => Log.WriteLine(e.Exception);
             Thread thread = new Thread(() => { form = new Form(); form.CreateControl(); IntPtr h = form.Handle; ready.Set(); Application.Run(); });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;

@@ -116,6 +116,7 @@ namespace FreeUploaderForFacebook
                 // point.
                 fileListView.SelectedItems[0].Remove();
             }
+            fileListView.EndUpdate();
             // After removal, focus falls back to the focused row if one survives, otherwise to the
             // last row; with an empty list neither branch runs and nothing is selected.
             if (fileListView.Focused && fileListView.FocusedItem != null)
@@ -129,7 +130,6 @@ namespace FreeUploaderForFacebook
                 fileListView.Items[fileListView.Items.Count - 1].Selected = true;
             }
             fileListView.Focus();
-            fileListView.EndUpdate();
             layoutAdjuster.UpdateBackgroundImage();
             UpdateControls();
         }
